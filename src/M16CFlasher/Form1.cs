@@ -15,6 +15,8 @@ namespace M16CFlasher
         public Form1()
         {
             InitializeComponent();
+            this.comboBox1.Items.AddRange(System.IO.Ports.SerialPort.GetPortNames());
+            this.data_buffer = GS3_v1040_v1045.Properties.Resources.Firmware;
         }
 
 
@@ -35,9 +37,10 @@ namespace M16CFlasher
                     byte[] buffer = new byte[this.VFD_UP_ComPort.BytesToRead];
                     int num3;
                     int offset = 0;
-                    // Read with a count of 0 returns 0, so the loop ends once the buffer is full.
+                    // The loop ends once the buffer is full, before a Read with a count of 0, which waits
+                    // for more input under Mono.
                     // Bytes that arrive after BytesToRead was sampled stay queued.
-                    while ((num3 = this.VFD_UP_ComPort.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    while (offset < buffer.Length && (num3 = this.VFD_UP_ComPort.Read(buffer, offset, buffer.Length - offset)) > 0)
                     {
                         offset += num3;
                     }
@@ -104,7 +107,7 @@ namespace M16CFlasher
                             byte[] buffer2 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num3;
                             int offset = 0;
-                            while ((num3 = this.VFD_UP_ComPort.Read(buffer2, offset, buffer2.Length - offset)) > 0)
+                            while (offset < buffer2.Length && (num3 = this.VFD_UP_ComPort.Read(buffer2, offset, buffer2.Length - offset)) > 0)
                             {
                                 offset += num3;
                             }
@@ -147,7 +150,7 @@ namespace M16CFlasher
                             byte[] buffer3 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num6;
                             int num7 = 0;
-                            while ((num6 = this.VFD_UP_ComPort.Read(buffer3, num7, buffer3.Length - num7)) > 0)
+                            while (num7 < buffer3.Length && (num6 = this.VFD_UP_ComPort.Read(buffer3, num7, buffer3.Length - num7)) > 0)
                             {
                                 num7 += num6;
                             }
@@ -176,7 +179,7 @@ namespace M16CFlasher
                             byte[] buffer4 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num9;
                             int num10 = 0;
-                            while ((num9 = this.VFD_UP_ComPort.Read(buffer4, num10, buffer4.Length - num10)) > 0)
+                            while (num10 < buffer4.Length && (num9 = this.VFD_UP_ComPort.Read(buffer4, num10, buffer4.Length - num10)) > 0)
                             {
                                 num10 += num9;
                             }
@@ -212,7 +215,7 @@ namespace M16CFlasher
                             byte[] buffer5 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num12;
                             int num13 = 0;
-                            while ((num12 = this.VFD_UP_ComPort.Read(buffer5, num13, buffer5.Length - num13)) > 0)
+                            while (num13 < buffer5.Length && (num12 = this.VFD_UP_ComPort.Read(buffer5, num13, buffer5.Length - num13)) > 0)
                             {
                                 num13 += num12;
                             }
@@ -245,7 +248,7 @@ namespace M16CFlasher
                             byte[] buffer6 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num15;
                             int num16 = 0;
-                            while ((num15 = this.VFD_UP_ComPort.Read(buffer6, num16, buffer6.Length - num16)) > 0)
+                            while (num16 < buffer6.Length && (num15 = this.VFD_UP_ComPort.Read(buffer6, num16, buffer6.Length - num16)) > 0)
                             {
                                 num16 += num15;
                             }
@@ -294,7 +297,7 @@ namespace M16CFlasher
                                 byte[] buffer7 = new byte[this.VFD_UP_ComPort.BytesToRead];
                                 int num18;
                                 int num19 = 0;
-                                while ((num18 = this.VFD_UP_ComPort.Read(buffer7, num19, buffer7.Length - num19)) > 0)
+                                while (num19 < buffer7.Length && (num18 = this.VFD_UP_ComPort.Read(buffer7, num19, buffer7.Length - num19)) > 0)
                                 {
                                     num19 += num18;
                                 }
@@ -331,7 +334,7 @@ namespace M16CFlasher
                                 byte[] buffer8 = new byte[this.VFD_UP_ComPort.BytesToRead];
                                 int num21;
                                 int num22 = 0;
-                                while ((num21 = this.VFD_UP_ComPort.Read(buffer8, num22, buffer8.Length - num22)) > 0)
+                                while (num22 < buffer8.Length && (num21 = this.VFD_UP_ComPort.Read(buffer8, num22, buffer8.Length - num22)) > 0)
                                 {
                                     num22 += num21;
                                 }
@@ -373,7 +376,7 @@ namespace M16CFlasher
                                 byte[] buffer9 = new byte[this.VFD_UP_ComPort.BytesToRead];
                                 int num24;
                                 int num25 = 0;
-                                while ((num24 = this.VFD_UP_ComPort.Read(buffer9, num25, buffer9.Length - num25)) > 0)
+                                while (num25 < buffer9.Length && (num24 = this.VFD_UP_ComPort.Read(buffer9, num25, buffer9.Length - num25)) > 0)
                                 {
                                     num25 += num24;
                                 }
@@ -415,7 +418,7 @@ namespace M16CFlasher
                                 byte[] buffer10 = new byte[this.VFD_UP_ComPort.BytesToRead];
                                 int num28;
                                 int num29 = 0;
-                                while ((num28 = this.VFD_UP_ComPort.Read(buffer10, num29, buffer10.Length - num29)) > 0)
+                                while (num29 < buffer10.Length && (num28 = this.VFD_UP_ComPort.Read(buffer10, num29, buffer10.Length - num29)) > 0)
                                 {
                                     num29 += num28;
                                 }
@@ -495,7 +498,7 @@ namespace M16CFlasher
                             byte[] buffer2 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num3;
                             int offset = 0;
-                            while ((num3 = this.VFD_UP_ComPort.Read(buffer2, offset, buffer2.Length - offset)) > 0)
+                            while (offset < buffer2.Length && (num3 = this.VFD_UP_ComPort.Read(buffer2, offset, buffer2.Length - offset)) > 0)
                             {
                                 offset += num3;
                             }
@@ -533,7 +536,7 @@ namespace M16CFlasher
                             byte[] buffer3 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num6;
                             int num7 = 0;
-                            while ((num6 = this.VFD_UP_ComPort.Read(buffer3, num7, buffer3.Length - num7)) > 0)
+                            while (num7 < buffer3.Length && (num6 = this.VFD_UP_ComPort.Read(buffer3, num7, buffer3.Length - num7)) > 0)
                             {
                                 num7 += num6;
                             }
@@ -560,7 +563,7 @@ namespace M16CFlasher
                             byte[] buffer4 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num9;
                             int num10 = 0;
-                            while ((num9 = this.VFD_UP_ComPort.Read(buffer4, num10, buffer4.Length - num10)) > 0)
+                            while (num10 < buffer4.Length && (num9 = this.VFD_UP_ComPort.Read(buffer4, num10, buffer4.Length - num10)) > 0)
                             {
                                 num10 += num9;
                             }
@@ -594,7 +597,7 @@ namespace M16CFlasher
                             byte[] buffer5 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num12;
                             int num13 = 0;
-                            while ((num12 = this.VFD_UP_ComPort.Read(buffer5, num13, buffer5.Length - num13)) > 0)
+                            while (num13 < buffer5.Length && (num12 = this.VFD_UP_ComPort.Read(buffer5, num13, buffer5.Length - num13)) > 0)
                             {
                                 num13 += num12;
                             }
@@ -625,7 +628,7 @@ namespace M16CFlasher
                             byte[] buffer6 = new byte[this.VFD_UP_ComPort.BytesToRead];
                             int num15;
                             int num16 = 0;
-                            while ((num15 = this.VFD_UP_ComPort.Read(buffer6, num16, buffer6.Length - num16)) > 0)
+                            while (num16 < buffer6.Length && (num15 = this.VFD_UP_ComPort.Read(buffer6, num16, buffer6.Length - num16)) > 0)
                             {
                                 num16 += num15;
                             }

@@ -1,0 +1,140 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using M16CFlasher;
+using Xunit;
+
+namespace GS3_v1040_v1045.Tests
+{
+    public class Form1Tests
+    {
+        static Form1Tests()
+        {
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+        }
+
+        /// <summary>
+        /// socat joins a pseudo-terminal at port to the peer command's stdin and stdout.
+        /// </summary>
+        private static Process StartLine(string port, string peer)
+        {
+            Process socat = Process.Start(new ProcessStartInfo("socat", "PTY,link=" + port + ",raw,echo=0 EXEC:\"" + peer + "\"") { UseShellExecute = false });
+            for (int i = 0; i < 100 && !File.Exists(port); i++)
+            {
+                Thread.Sleep(50);
+            }
+            return socat;
+        }
+
+        /// <summary>
+        /// Types the port into the port box, clicks the button, answers the message box it shows
+        /// with OK and returns that box's caption.
+        /// </summary>
+        private static string Click(Form1 form, string button, string port)
+        {
+            form.Show();
+            form.Controls["comboBox1"].Text = port;
+            string caption = null;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                Form box = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                if (box != null)
+                {
+                    timer.Stop();
+                    caption = box.Text;
+                    box.DialogResult = DialogResult.OK;
+                }
+            };
+            timer.Start();
+            ((Button)form.Controls[button]).PerformClick();
+            timer.Stop();
+            return caption;
+        }
+
+        private static string CommunicationTest(string port)
+        {
+            using (var form = new Form1())
+            {
+                form.Controls["button2"].Visible = true;
+                form.Controls["button2"].Enabled = true;
+                string caption = Click(form, "button2", port);
+                Assert.Equal(caption == "COM Test", form.IsDisposed);
+                return caption;
+            }
+        }
+
+        private static string DrivePeer()
+        {
+            return "mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe");
+        }
+
+        [Fact]
+        public void CommunicationTestWithTheDriveSucceeds()
+        {
+            string port = Path.Combine(Path.GetTempPath(), "gs3-test-drive");
+            using (Process line = StartLine(port, DrivePeer()))
+            {
+                try
+                {
+                    Assert.Equal("COM Test", CommunicationTest(port));
+                }
+                finally
+                {
+                    line.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void CommunicationTestWithASilentPeerReportsNoResponse()
+        {
+            string port = Path.Combine(Path.GetTempPath(), "gs3-test-silent");
+            using (Process line = StartLine(port, "sleep 60"))
+            {
+                try
+                {
+                    Assert.Equal("", CommunicationTest(port));
+                }
+                finally
+                {
+                    line.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void CommunicationTestOnAMissingPortReportsComPortFail()
+        {
+            Assert.Equal("COM ERROR", CommunicationTest(Path.Combine(Path.GetTempPath(), "gs3-test-no-such-port")));
+        }
+
+        [Fact]
+        public void BurnWritesAndVerifiesTheImage()
+        {
+            string port = Path.Combine(Path.GetTempPath(), "gs3-test-burn");
+            TextWriter stdout = Console.Out;
+            var console = new StringWriter();
+            using (Process line = StartLine(port, DrivePeer()))
+            using (var form = new Form1())
+            {
+                try
+                {
+                    Console.SetOut(console);
+                    Assert.Equal("Firmware Upgrade", Click(form, "button1", port));
+                    Assert.True(form.IsDisposed);
+                    Assert.DoesNotContain("Flash data not match", console.ToString());
+                }
+                finally
+                {
+                    Console.SetOut(stdout);
+                    line.Kill();
+                }
+            }
+        }
+    }
+}
