@@ -46,5 +46,15 @@ namespace GS3_v1040_v1045.Properties {
                 resourceCulture = value;
             }
         }
+        
+        /// <summary>
+        ///   Looks up a localized resource of type System.Byte[].
+        /// </summary>
+        internal static byte[] Firmware {
+            get {
+                object obj = ResourceManager.GetObject("Firmware", resourceCulture);
+                return ((byte[])(obj));
+            }
+        }
     }
 }
