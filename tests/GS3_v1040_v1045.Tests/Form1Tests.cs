@@ -18,10 +18,12 @@ namespace GS3_v1040_v1045.Tests
         }
 
         /// <summary>
-        /// socat joins a pseudo-terminal at port to the peer command's stdin and stdout.
+        /// socat joins a pseudo-terminal at port to the peer command's stdin and stdout. A link
+        /// left by an earlier, killed socat is removed first.
         /// </summary>
         private static Process StartLine(string port, string peer)
         {
+            File.Delete(port);
             Process socat = Process.Start(new ProcessStartInfo("socat", "PTY,link=" + port + ",raw,echo=0 EXEC:\"" + peer + "\"") { UseShellExecute = false });
             for (int i = 0; i < 100 && !File.Exists(port); i++)
             {
