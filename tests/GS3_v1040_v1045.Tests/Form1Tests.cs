@@ -75,15 +75,14 @@ namespace GS3_v1040_v1045.Tests
             return "mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe");
         }
 
-        [Fact]
-        public void CommunicationTestWithTheDriveSucceeds()
+        private static string CommunicationTestWith(string peer)
         {
-            string port = Path.Combine(Path.GetTempPath(), "gs3-test-drive");
-            using (Process line = StartLine(port, DrivePeer()))
+            string port = Path.Combine(Path.GetTempPath(), "gs3-test-line");
+            using (Process line = StartLine(port, peer))
             {
                 try
                 {
-                    Assert.Equal("COM Test", CommunicationTest(port));
+                    return CommunicationTest(port);
                 }
                 finally
                 {
@@ -93,20 +92,15 @@ namespace GS3_v1040_v1045.Tests
         }
 
         [Fact]
+        public void CommunicationTestWithTheDriveSucceeds()
+        {
+            Assert.Equal("COM Test", CommunicationTestWith(DrivePeer()));
+        }
+
+        [Fact]
         public void CommunicationTestWithASilentPeerReportsNoResponse()
         {
-            string port = Path.Combine(Path.GetTempPath(), "gs3-test-silent");
-            using (Process line = StartLine(port, "sleep 60"))
-            {
-                try
-                {
-                    Assert.Equal("", CommunicationTest(port));
-                }
-                finally
-                {
-                    line.Kill();
-                }
-            }
+            Assert.Equal("", CommunicationTestWith("sleep 60"));
         }
 
         [Fact]
