@@ -37,8 +37,8 @@ namespace M16CFlasher
                     byte[] buffer = new byte[this.VFD_UP_ComPort.BytesToRead];
                     int num3;
                     int offset = 0;
-                    // The loop ends once the buffer is full, before a Read with a count of 0, which waits
-                    // for more input under Mono.
+                    // The loop ends once the buffer is full, before a Read with a count of 0, which
+                    // waits for more input under Mono.
                     // Bytes that arrive after BytesToRead was sampled stay queued.
                     while (offset < buffer.Length && (num3 = this.VFD_UP_ComPort.Read(buffer, offset, buffer.Length - offset)) > 0)
                     {

@@ -75,14 +75,17 @@ namespace GS3_v1040_v1045.Tests
             return "mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe");
         }
 
-        private static string CommunicationTestWith(string peer)
+        /// <summary>
+        /// Runs job with the path of a line whose other end is peer, then ends the line.
+        /// </summary>
+        private static string OnLine(string peer, Func<string, string> job)
         {
             string port = Path.Combine(Path.GetTempPath(), "gs3-test-line");
             using (Process line = StartLine(port, peer))
             {
                 try
                 {
-                    return CommunicationTest(port);
+                    return job(port);
                 }
                 finally
                 {
@@ -94,13 +97,13 @@ namespace GS3_v1040_v1045.Tests
         [Fact]
         public void CommunicationTestWithTheDriveSucceeds()
         {
-            Assert.Equal("COM Test", CommunicationTestWith(DrivePeer()));
+            Assert.Equal("COM Test", OnLine(DrivePeer(), CommunicationTest));
         }
 
         [Fact]
         public void CommunicationTestWithASilentPeerReportsNoResponse()
         {
-            Assert.Equal("", CommunicationTestWith("sleep 60"));
+            Assert.Equal("", OnLine("sleep 60", CommunicationTest));
         }
 
         [Fact]
@@ -112,25 +115,22 @@ namespace GS3_v1040_v1045.Tests
         [Fact]
         public void BurnWritesAndVerifiesTheImage()
         {
-            string port = Path.Combine(Path.GetTempPath(), "gs3-test-burn");
             TextWriter stdout = Console.Out;
             var console = new StringWriter();
-            using (Process line = StartLine(port, DrivePeer()))
-            using (var form = new Form1())
+            try
             {
-                try
+                Console.SetOut(console);
+                using (var form = new Form1())
                 {
-                    Console.SetOut(console);
-                    Assert.Equal("Firmware Upgrade", Click(form, "button1", port));
+                    Assert.Equal("Firmware Upgrade", OnLine(DrivePeer(), port => Click(form, "button1", port)));
                     Assert.True(form.IsDisposed);
-                    Assert.DoesNotContain("Flash data not match", console.ToString());
-                }
-                finally
-                {
-                    Console.SetOut(stdout);
-                    line.Kill();
                 }
             }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+            Assert.DoesNotContain("Flash data not match", console.ToString());
         }
     }
 }
