@@ -76,8 +76,8 @@ namespace M16CFlasher
             int num = 0;
             byte[] buffer = new byte[13];
             this.button1.Enabled = false;
-            // PortName cannot change on an open port, so all settings are applied before Open.
-            this.VFD_UP_ComPort.PortName = this.comboBox1.Text;
+            // All settings are applied before Open. PortName, which cannot change on an open port, is
+            // set just before it, inside the try, so that an empty name is reported there.
             this.VFD_UP_ComPort.BaudRate = 9600;
             this.VFD_UP_ComPort.DataBits = 8;
             // Parsing "One" and "None" yields the same values that are assigned directly after the
@@ -93,6 +93,7 @@ namespace M16CFlasher
             {
                 try
                 {
+                    this.VFD_UP_ComPort.PortName = this.comboBox1.Text;
                     this.VFD_UP_ComPort.Open();
                     // Sends a single zero byte every 20 ms until the drive answers with anything,
                     // for up to 301 tries (about 6 s plus write time).
@@ -142,6 +143,7 @@ namespace M16CFlasher
                     buffer[11] = 0;
                     buffer[12] = 112;
                     this.VFD_UP_ComPort.Write(buffer, 0, 13);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -171,6 +173,7 @@ namespace M16CFlasher
                     // are not transmitted.
                     buffer[0] = 179;
                     this.VFD_UP_ComPort.Write(buffer, 0, 1);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -207,6 +210,7 @@ namespace M16CFlasher
                     this.VFD_UP_ComPort.StopBits = System.IO.Ports.StopBits.One;
                     buffer[0] = 179;
                     this.VFD_UP_ComPort.Write(buffer, 0, 1);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -240,6 +244,7 @@ namespace M16CFlasher
                     buffer[3] = 0xd0;
                     buffer[4] = 0x70;
                     this.VFD_UP_ComPort.Write(buffer, 0, 5);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -287,6 +292,7 @@ namespace M16CFlasher
                         Array.Copy(this.data_buffer, i * 0x100, this.tmpbuf, 3, 0x100);
                         this.tmpbuf[0x103] = 0x70;
                         this.VFD_UP_ComPort.Write(this.tmpbuf, 0, 260);
+                        num = 0;
                         do
                         {
                             // Each block waits 150 ms before the first poll, so even a prompt
@@ -326,6 +332,7 @@ namespace M16CFlasher
                         Array.Copy(this.data_buffer, (j + 0x100) * 0x100, this.tmpbuf, 3, 0x100);
                         this.tmpbuf[0x103] = 0x70;
                         this.VFD_UP_ComPort.Write(this.tmpbuf, 0, 260);
+                        num = 0;
                         do
                         {
                             Thread.Sleep(150);
@@ -368,6 +375,7 @@ namespace M16CFlasher
                     {
                         buffer[1] = (byte)k;
                         this.VFD_UP_ComPort.Write(buffer, 0, 3);
+                        num = 0;
                         do
                         {
                             Thread.Sleep(150);
@@ -388,6 +396,9 @@ namespace M16CFlasher
                                     if (buffer9[num26] != this.data_buffer[num26 + (k * 0x100)])
                                     {
                                         Console.WriteLine("Flash data not match");
+                                        MessageBox.Show("Flash data not match");
+                                        this.VFD_UP_ComPort.Close();
+                                        return;
                                     }
                                 }
                                 this.progressBar1.PerformStep();
@@ -410,6 +421,7 @@ namespace M16CFlasher
                     {
                         buffer[1] = (byte)m;
                         this.VFD_UP_ComPort.Write(buffer, 0, 3);
+                        num = 0;
                         do
                         {
                             Thread.Sleep(150);
@@ -429,6 +441,9 @@ namespace M16CFlasher
                                     if (buffer10[num30] != this.data_buffer[num30 + ((m + 0x100) * 0x100)])
                                     {
                                         Console.WriteLine("Flash data not match");
+                                        MessageBox.Show("Flash data not match");
+                                        this.VFD_UP_ComPort.Close();
+                                        return;
                                     }
                                 }
                                 this.progressBar1.PerformStep();
@@ -458,6 +473,11 @@ namespace M16CFlasher
                     // Failures from Open, Write, Read and the image copy all land here under the
                     // same message.
                     MessageBox.Show("Com Port Fail" + Environment.NewLine + exception.Message, "COM ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    this.VFD_UP_ComPort.Close();
+                }
+                finally
+                {
+                    this.button1.Enabled = true;
                 }
             }
         }
@@ -472,7 +492,6 @@ namespace M16CFlasher
             int num = 0;
             byte[] buffer = new byte[13];
             this.button2.Enabled = false;
-            this.VFD_UP_ComPort.PortName = this.comboBox1.Text;
             this.VFD_UP_ComPort.BaudRate = 9600;
             this.VFD_UP_ComPort.DataBits = 8;
             this.VFD_UP_ComPort.StopBits = (System.IO.Ports.StopBits)Enum.Parse(typeof(System.IO.Ports.StopBits), "One");
@@ -486,6 +505,7 @@ namespace M16CFlasher
             {
                 try
                 {
+                    this.VFD_UP_ComPort.PortName = this.comboBox1.Text;
                     this.VFD_UP_ComPort.Open();
                     this.tmpbuf = new byte[1];
                     this.tmpbuf[0] = 0;
@@ -528,6 +548,7 @@ namespace M16CFlasher
                     buffer[11] = 0;
                     buffer[12] = 112;
                     this.VFD_UP_ComPort.Write(buffer, 0, 13);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -555,6 +576,7 @@ namespace M16CFlasher
 
                     buffer[0] = 179;
                     this.VFD_UP_ComPort.Write(buffer, 0, 1);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -589,6 +611,7 @@ namespace M16CFlasher
                     this.VFD_UP_ComPort.StopBits = System.IO.Ports.StopBits.One;
                     buffer[0] = 179;
                     this.VFD_UP_ComPort.Write(buffer, 0, 1);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -620,6 +643,7 @@ namespace M16CFlasher
                     buffer[3] = 0xd0;
                     buffer[4] = 0x70;
                     this.VFD_UP_ComPort.Write(buffer, 0, 5);
+                    num = 0;
                     do
                     {
                         Thread.Sleep(10);
@@ -655,6 +679,11 @@ namespace M16CFlasher
                 catch (Exception exception)
                 {
                     MessageBox.Show("Com Port Fail" + Environment.NewLine + exception.Message, "COM ERROR", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+                    this.VFD_UP_ComPort.Close();
+                }
+                finally
+                {
+                    this.button2.Enabled = true;
                 }
             }
         }

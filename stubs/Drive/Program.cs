@@ -2,8 +2,11 @@
 // Form1 sends, on stdin and stdout (socat joins them to a pseudo-terminal). The first byte of a
 // frame tells its length. A 0x41 frame stores its 256 bytes in a flash that starts erased, a
 // 0xFF read-back answers with the 256 bytes stored there, every other frame gets a one-byte reply.
+// For the tests, "slow" waits 1 s before answering the wake-up and handshake frames (all but 0x41
+// and 0xFF), and "locked" acknowledges 0x41 frames without storing them.
 using System;
 using System.IO;
+using System.Threading;
 
 namespace Drive
 {
@@ -33,8 +36,10 @@ namespace Drive
             return true;
         }
 
-        static void Main()
+        static void Main(string[] args)
         {
+            bool slow = Array.IndexOf(args, "slow") >= 0;
+            bool locked = Array.IndexOf(args, "locked") >= 0;
             Stream input = Console.OpenStandardInput();
             Stream output = Console.OpenStandardOutput();
             byte[] flash = new byte[0x20000];
@@ -50,12 +55,16 @@ namespace Drive
                     continue;
                 awake = frame[0] == 0x00;
                 int offset = (frame[2] - 14) * 0x10000 + frame[1] * 0x100;
-                if (frame[0] == 0x41)
+                if (frame[0] == 0x41 && !locked)
                     Array.Copy(frame, 3, flash, offset, 0x100);
                 if (frame[0] == 0xFF)
                     output.Write(flash, offset, 0x100);
                 else
+                {
+                    if (slow && frame[0] != 0x41)
+                        Thread.Sleep(1000);
                     output.WriteByte(frame[0]);
+                }
                 output.Flush();
             }
         }

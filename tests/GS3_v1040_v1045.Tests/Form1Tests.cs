@@ -70,9 +70,13 @@ namespace GS3_v1040_v1045.Tests
             }
         }
 
-        private static string DrivePeer()
+        /// <summary>
+        /// The drive stand-in. With "slow" it answers the wake-up probe after some 50 polls and each
+        /// handshake frame after some 100, about 450 in all, each step within its own 301.
+        /// </summary>
+        private static string DrivePeer(string options)
         {
-            return "mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe");
+            return "mono " + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Drive.exe") + " " + options;
         }
 
         /// <summary>
@@ -94,10 +98,28 @@ namespace GS3_v1040_v1045.Tests
             }
         }
 
+        /// <summary>
+        /// Clicks Burn on a line to the drive stand-in started with options, and returns the caption
+        /// of the last message box. What the run writes to the console goes to console.
+        /// </summary>
+        private static string Burn(Form1 form, string options, StringWriter console)
+        {
+            TextWriter stdout = Console.Out;
+            try
+            {
+                Console.SetOut(console);
+                return OnLine(DrivePeer(options), port => Click(form, "button1", port));
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+        }
+
         [Fact]
         public void CommunicationTestWithTheDriveSucceeds()
         {
-            Assert.Equal("COM Test", OnLine(DrivePeer(), CommunicationTest));
+            Assert.Equal("COM Test", OnLine(DrivePeer("slow"), CommunicationTest));
         }
 
         [Fact]
@@ -106,31 +128,36 @@ namespace GS3_v1040_v1045.Tests
             Assert.Equal("", OnLine("sleep 60", CommunicationTest));
         }
 
-        [Fact]
-        public void CommunicationTestOnAMissingPortReportsComPortFail()
+        [Theory]
+        [InlineData("/tmp/gs3-test-no-such-port")]
+        [InlineData("")]
+        public void CommunicationTestOnAMissingPortReportsComPortFail(string port)
         {
-            Assert.Equal("COM ERROR", CommunicationTest(Path.Combine(Path.GetTempPath(), "gs3-test-no-such-port")));
+            Assert.Equal("COM ERROR", CommunicationTest(port));
         }
 
         [Fact]
         public void BurnWritesAndVerifiesTheImage()
         {
-            TextWriter stdout = Console.Out;
             var console = new StringWriter();
-            try
+            using (var form = new Form1())
             {
-                Console.SetOut(console);
-                using (var form = new Form1())
-                {
-                    Assert.Equal("Firmware Upgrade", OnLine(DrivePeer(), port => Click(form, "button1", port)));
-                    Assert.True(form.IsDisposed);
-                }
-            }
-            finally
-            {
-                Console.SetOut(stdout);
+                Assert.Equal("Firmware Upgrade", Burn(form, "slow", console));
+                Assert.True(form.IsDisposed);
             }
             Assert.DoesNotContain("Flash data not match", console.ToString());
+        }
+
+        [Fact]
+        public void BurnOnADriveThatStoresNothingStopsAtTheFirstMismatch()
+        {
+            var console = new StringWriter();
+            using (var form = new Form1())
+            {
+                Assert.Equal("", Burn(form, "locked", console));
+                Assert.False(form.IsDisposed);
+            }
+            Assert.Equal("Flash data not match" + Environment.NewLine, console.ToString());
         }
     }
 }
