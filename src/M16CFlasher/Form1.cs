@@ -34,15 +34,15 @@ namespace M16CFlasher
                 Thread.Sleep(timeout);
                 if (this.VFD_UP_ComPort.BytesToRead > 0)
                 {
-                    byte[] buffer = new byte[this.VFD_UP_ComPort.BytesToRead];
-                    int num3;
+                    byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                    int count;
                     int offset = 0;
-                    // The loop ends once the buffer is full, before a Read with a count of 0, which
+                    // The loop ends once the reply is full, before a Read with a count of 0, which
                     // waits for more input under Mono.
                     // Bytes that arrive after BytesToRead was sampled stay queued.
-                    while (offset < buffer.Length && (num3 = this.VFD_UP_ComPort.Read(buffer, offset, buffer.Length - offset)) > 0)
+                    while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                     {
-                        offset += num3;
+                        offset += count;
                     }
                     flag = true;
                     break;
@@ -105,12 +105,12 @@ namespace M16CFlasher
                         Thread.Sleep(20);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer2 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num3;
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
                             int offset = 0;
-                            while (offset < buffer2.Length && (num3 = this.VFD_UP_ComPort.Read(buffer2, offset, buffer2.Length - offset)) > 0)
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                offset += num3;
+                                offset += count;
                             }
                             break;
                         }
@@ -149,12 +149,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer3 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num6;
-                            int num7 = 0;
-                            while (num7 < buffer3.Length && (num6 = this.VFD_UP_ComPort.Read(buffer3, num7, buffer3.Length - num7)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num7 += num6;
+                                offset += count;
                             }
                             break;
                         }
@@ -179,12 +179,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer4 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num9;
-                            int num10 = 0;
-                            while (num10 < buffer4.Length && (num9 = this.VFD_UP_ComPort.Read(buffer4, num10, buffer4.Length - num10)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num10 += num9;
+                                offset += count;
                             }
                             break;
                         }
@@ -216,12 +216,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer5 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num12;
-                            int num13 = 0;
-                            while (num13 < buffer5.Length && (num12 = this.VFD_UP_ComPort.Read(buffer5, num13, buffer5.Length - num13)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num13 += num12;
+                                offset += count;
                             }
                             break;
                         }
@@ -250,12 +250,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer6 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num15;
-                            int num16 = 0;
-                            while (num16 < buffer6.Length && (num15 = this.VFD_UP_ComPort.Read(buffer6, num16, buffer6.Length - num16)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num16 += num15;
+                                offset += count;
                             }
                             break;
                         }
@@ -300,12 +300,12 @@ namespace M16CFlasher
                             Thread.Sleep(150);
                             if (this.VFD_UP_ComPort.BytesToRead > 0)
                             {
-                                byte[] buffer7 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                                int num18;
-                                int num19 = 0;
-                                while (num19 < buffer7.Length && (num18 = this.VFD_UP_ComPort.Read(buffer7, num19, buffer7.Length - num19)) > 0)
+                                byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                                int count;
+                                int offset = 0;
+                                while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                                 {
-                                    num19 += num18;
+                                    offset += count;
                                 }
                                 // A reply of any length counts as acknowledgement of the block.
                                 this.progressBar1.PerformStep();
@@ -338,12 +338,12 @@ namespace M16CFlasher
                             Thread.Sleep(150);
                             if (this.VFD_UP_ComPort.BytesToRead > 0)
                             {
-                                byte[] buffer8 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                                int num21;
-                                int num22 = 0;
-                                while (num22 < buffer8.Length && (num21 = this.VFD_UP_ComPort.Read(buffer8, num22, buffer8.Length - num22)) > 0)
+                                byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                                int count;
+                                int offset = 0;
+                                while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                                 {
-                                    num22 += num21;
+                                    offset += count;
                                 }
                                 this.progressBar1.PerformStep();
                                 break;
@@ -381,19 +381,19 @@ namespace M16CFlasher
                             Thread.Sleep(150);
                             if (this.VFD_UP_ComPort.BytesToRead > 0)
                             {
-                                byte[] buffer9 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                                int num24;
-                                int num25 = 0;
-                                while (num25 < buffer9.Length && (num24 = this.VFD_UP_ComPort.Read(buffer9, num25, buffer9.Length - num25)) > 0)
+                                byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                                int count;
+                                int offset = 0;
+                                while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                                 {
-                                    num25 += num24;
+                                    offset += count;
                                 }
-                                // Assumes the whole 256-byte block is in buffer9 after one 150 ms
-                                // wait. Fewer bytes make buffer9[num26] throw
+                                // Assumes the whole 256-byte block is in reply after one 150 ms
+                                // wait. Fewer bytes make reply[n] throw
                                 // IndexOutOfRangeException, which ends the run through the catch.
-                                for (int num26 = 0; num26 < 0x100; num26++)
+                                for (int n = 0; n < 0x100; n++)
                                 {
-                                    if (buffer9[num26] != this.data_buffer[num26 + (k * 0x100)])
+                                    if (reply[n] != this.data_buffer[n + (k * 0x100)])
                                     {
                                         Console.WriteLine("Flash data not match");
                                         MessageBox.Show("Flash data not match");
@@ -427,18 +427,18 @@ namespace M16CFlasher
                             Thread.Sleep(150);
                             if (this.VFD_UP_ComPort.BytesToRead > 0)
                             {
-                                byte[] buffer10 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                                int num28;
-                                int num29 = 0;
-                                while (num29 < buffer10.Length && (num28 = this.VFD_UP_ComPort.Read(buffer10, num29, buffer10.Length - num29)) > 0)
+                                byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                                int count;
+                                int offset = 0;
+                                while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                                 {
-                                    num29 += num28;
+                                    offset += count;
                                 }
-                                for (int num30 = 0; num30 < 0x100; num30++)
+                                for (int n = 0; n < 0x100; n++)
                                 {
                                     // Uses the same offset rule as the second write pass: (m +
                                     // 256) * 256 plus the byte index.
-                                    if (buffer10[num30] != this.data_buffer[num30 + ((m + 0x100) * 0x100)])
+                                    if (reply[n] != this.data_buffer[n + ((m + 0x100) * 0x100)])
                                     {
                                         Console.WriteLine("Flash data not match");
                                         MessageBox.Show("Flash data not match");
@@ -515,12 +515,12 @@ namespace M16CFlasher
                         Thread.Sleep(20);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer2 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num3;
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
                             int offset = 0;
-                            while (offset < buffer2.Length && (num3 = this.VFD_UP_ComPort.Read(buffer2, offset, buffer2.Length - offset)) > 0)
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                offset += num3;
+                                offset += count;
                             }
                             break;
                         }
@@ -554,12 +554,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer3 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num6;
-                            int num7 = 0;
-                            while (num7 < buffer3.Length && (num6 = this.VFD_UP_ComPort.Read(buffer3, num7, buffer3.Length - num7)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num7 += num6;
+                                offset += count;
                             }
                             break;
                         }
@@ -582,12 +582,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer4 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num9;
-                            int num10 = 0;
-                            while (num10 < buffer4.Length && (num9 = this.VFD_UP_ComPort.Read(buffer4, num10, buffer4.Length - num10)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num10 += num9;
+                                offset += count;
                             }
                             break;
                         }
@@ -617,12 +617,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer5 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num12;
-                            int num13 = 0;
-                            while (num13 < buffer5.Length && (num12 = this.VFD_UP_ComPort.Read(buffer5, num13, buffer5.Length - num13)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num13 += num12;
+                                offset += count;
                             }
                             break;
                         }
@@ -649,12 +649,12 @@ namespace M16CFlasher
                         Thread.Sleep(10);
                         if (this.VFD_UP_ComPort.BytesToRead > 0)
                         {
-                            byte[] buffer6 = new byte[this.VFD_UP_ComPort.BytesToRead];
-                            int num15;
-                            int num16 = 0;
-                            while (num16 < buffer6.Length && (num15 = this.VFD_UP_ComPort.Read(buffer6, num16, buffer6.Length - num16)) > 0)
+                            byte[] reply = new byte[this.VFD_UP_ComPort.BytesToRead];
+                            int count;
+                            int offset = 0;
+                            while (offset < reply.Length && (count = this.VFD_UP_ComPort.Read(reply, offset, reply.Length - offset)) > 0)
                             {
-                                num16 += num15;
+                                offset += count;
                             }
                             break;
                         }
